@@ -7,7 +7,7 @@ namespace XNA4
     /// Snapshots gamepad, keyboard and mouse once per Update so callers can compare this frame with
     /// the last one.
     /// </summary>
-    class InputHandler : GameComponent
+    public class InputHandler : GameComponent
     {
         public GamePadState CurrentGamePadState;
         public GamePadState PrevGamePadState;
@@ -29,6 +29,7 @@ namespace XNA4
             : base(game)
         {
             this.Enabled = true;
+            CurrentMouseState = Mouse.GetState();
         }
 
         public override void Update(GameTime gameTime)
@@ -43,8 +44,8 @@ namespace XNA4
             CurrentMouseState = Mouse.GetState();
 
             // Previous minus current: moving the cursor 10 pixels right gives X = -10. On the
-            // first update the previous state is the default at (0, 0), so the value is minus the
-            // cursor position.
+            // first update the previous state is the one taken in the constructor, so a mouse that
+            // has not moved gives (0, 0).
             this.mouseMoved = new Vector2(PrevMouseState.X - CurrentMouseState.X, PrevMouseState.Y - CurrentMouseState.Y);
             this.prevMouseLocation = new Point(CurrentMouseState.X, CurrentMouseState.Y);
         }
