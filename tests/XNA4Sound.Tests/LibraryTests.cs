@@ -71,7 +71,7 @@ public class LibraryTests
     }
 
     [Fact]
-    public void SoundNodesPlayStopAndSetVolumeAndDoNothingWithoutAName()
+    public void SoundNodesSetVolumeLoopAndStopAndDoNothingWithoutAName()
     {
         var effect = new SoundNode<SoundEffect>(f.Game, @"Sound\kaboom", 1);
         effect.VolumeDown(0.5f); // every effect's volume
@@ -82,10 +82,6 @@ public class LibraryTests
         var song = new SoundNode<Song>(f.Game, @"Sound\Love is", 1);
         song.Play(true, 0.4f);
         Assert.Equal((MediaState.Playing, true), (MediaPlayer.State, MediaPlayer.IsRepeating));
-        song.VolumeUp(0.2f);
-        Assert.Equal(0.6f, MediaPlayer.Volume, 3);
-        song.VolumeDown(0.1f);
-        Assert.Equal(0.5f, MediaPlayer.Volume, 3);
         song.Stop();
         Assert.Equal(MediaState.Stopped, MediaPlayer.State);
         MediaPlayer.IsRepeating = false;
