@@ -57,11 +57,9 @@ namespace XNA4
             }
             else if (Source is Song)
             {
-                Song s = (Song)(object)Source;
-
                 // MediaPlayer is one shared player: starting a song replaces any song playing, and
                 // the repeat and volume settings apply to all songs.
-                MediaPlayer.Play(s);
+                MediaPlayer.Play((Song)(object)Source);
                 MediaPlayer.IsRepeating = loop;
                 MediaPlayer.Volume = volume;
             }

@@ -100,8 +100,6 @@ namespace XNA4
 
         public override void Update(GameTime gameTime)
         {
-            float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
-
             if (MediaPlayer.State == MediaState.Stopped)
             {
                 // this is kinda loop

@@ -89,7 +89,7 @@ namespace XNA4Sound
             soundHandler.Add(@"Sound\hyperspace_activate.wav", 6);
 
             // assign aspect aspect ratio
-            aspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / (float)graphics.GraphicsDevice.Viewport.Height;
+            aspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / graphics.GraphicsDevice.Viewport.Height;
         }
 
         protected override void UnloadContent()
