@@ -210,16 +210,16 @@ namespace XNA4Sound
             {
                 modelRotation -= gamePadState.ThumbSticks.Left.X * step;
 
-                Vector3 pos = Vector3.Zero;
+                Vector3 thrust = Vector3.Zero;
                 // Unit vector (-sin r, 0, -cos r): at rotation 0 it points along -Z, away from the
                 // camera at z = 5000.
-                pos.X = -(float)Math.Sin(modelRotation);
-                pos.Z = -(float)Math.Cos(modelRotation);
+                thrust.X = -(float)Math.Sin(modelRotation);
+                thrust.Z = -(float)Math.Cos(modelRotation);
                 // The right trigger (0 to 1) sets how much thrust is added this frame and, below,
                 // the vibration strength.
-                pos *= gamePadState.Triggers.Right;
+                thrust *= gamePadState.Triggers.Right;
 
-                modelVelocity += pos;
+                modelVelocity += thrust;
 
                 GamePad.SetVibration(PlayerIndex.One,
                     gamePadState.Triggers.Right,
