@@ -9,8 +9,8 @@ using XNA4;
 using Xunit;
 using static GameFixture;
 
-// Each job of the game through Game1 as Program starts it; no pad or sound card: the states set on
-// its InputHandler stand in for the devices, OpenAL's null driver for the speakers.
+// Each thing the game does, through Game1 as Program starts it; no pad or sound card: the states
+// set on its InputHandler stand in for the devices, OpenAL's null driver for the speakers.
 [Collection("Game")]
 public class GameTests
 {
